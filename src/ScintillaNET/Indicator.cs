@@ -1,0 +1,9 @@
+namespace ScintillaNET
+{
+    /// <summary>
+    /// One entry of an IndicatorCollection.
+    /// </summary>
+    public class Indicator
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ScintillaNET
+{
+    /// <summary>
+    /// One entry of a StyleCollection.
+    /// </summary>
+    public class Style
+    {
+    }
+}
