@@ -2,7 +2,7 @@
 // the plug-in calls; not Wwise's code. Sound plays nothing here.
 public static class AkSoundEngine
 {
-    public static uint PostEvent(string in_pszEventName, UnityEngine.GameObject in_gameObjectID) => 0;
+	public static uint PostEvent(string in_pszEventName, UnityEngine.GameObject in_gameObjectID) => 0;
 }
 
 public class AkEvent : UnityEngine.MonoBehaviour { }
