@@ -20,7 +20,7 @@ namespace EntityStates
 	public class EntityState
 	{
 		public EntityStateMachine outer;
-		public float fixedAge, age;
+		public float fixedAge;
 
 		public GameObject gameObject => outer.gameObject;
 		public Transform transform => outer.transform;
@@ -36,7 +36,6 @@ namespace EntityStates
 		public virtual void OnEnter() { }
 		public virtual void OnExit() { }
 		public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
-		public virtual void Update() => age += Time.deltaTime;
 		public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
 
 		protected Animator GetModelAnimator()
@@ -51,7 +50,7 @@ namespace EntityStates
 
 	public class BaseState : EntityState
 	{
-		protected float attackSpeedStat = 1, moveSpeedStat, damageStat, critStat;
+		protected float attackSpeedStat = 1, moveSpeedStat, critStat;
 
 		public override void OnEnter()
 		{
@@ -60,7 +59,6 @@ namespace EntityStates
 			{
 				attackSpeedStat = characterBody.attackSpeed;
 				moveSpeedStat = characterBody.moveSpeed;
-				damageStat = characterBody.damage;
 				critStat = characterBody.crit;
 			}
 		}

@@ -454,8 +454,6 @@ namespace RoR2
 			if (nextState != null) SetState(nextState);
 			state.FixedUpdate();
 		}
-
-		private void Update() => state?.Update();
 	}
 
 	public class SkillLocator : MonoBehaviour
@@ -479,7 +477,6 @@ namespace RoR2
 
 		public SkillFamily skillFamily => _skillFamily;
 		public string skillNameToken => skillDef ? skillDef.skillNameToken : null;
-		public int maxStock => skillDef.baseMaxStock;
 		public CharacterBody characterBody => GetComponent<CharacterBody>();
 		public EntityStateMachine stateMachine => EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName);
 
