@@ -28,13 +28,14 @@ public class StructureTests
         return body.Builder().blueprint.gameObject;
     }
 
+    // Built by pressing the special again once the preview is out.
     static GameObject Build(CharacterBody body, Structure structure)
     {
         body.Builder().AddMaterial(600);
         GameObject preview = Preview(body, structure);
-        body.inputBank.skill1.PushState(true);
+        body.inputBank.skill4.PushState(true);
         Host.Seconds(0.5f);
-        body.inputBank.skill1.PushState(false);
+        body.inputBank.skill4.PushState(false);
         return preview;
     }
 
