@@ -161,12 +161,11 @@ namespace RoR2
 	public class DamageInfo
 	{
 		public float damage, procCoefficient = 1;
-		public GameObject attacker, inflictor;
+		public GameObject attacker;
 		public Vector3 force, position;
 		public bool crit, rejected;
 		public DamageType damageType;
 		public DamageColorIndex damageColorIndex;
-		public ProcChainMask procChainMask;
 	}
 
 	public class DamageReport
@@ -563,7 +562,7 @@ namespace RoR2
 					.Select(h => (h, along: Vector3.Dot(h.transform.position - origin, ray.direction)))
 					.Where(x => x.along >= 0 && x.along <= maxDistance && Vector3.Distance(ray.GetPoint(x.along), x.h.transform.position) <= x.h.GetComponent<Collider>().radius + radius)
 					.OrderBy(x => x.along).Select(x => x.h).FirstOrDefault();
-				if (hit) hit.healthComponent.TakeDamage(new DamageInfo { damage = damage, attacker = owner, inflictor = weapon, force = ray.direction * force, crit = isCrit, procCoefficient = procCoefficient, position = hit.transform.position });
+				if (hit) hit.healthComponent.TakeDamage(new DamageInfo { damage = damage, attacker = owner, force = ray.direction * force, crit = isCrit, procCoefficient = procCoefficient, position = hit.transform.position });
 			}
 		}
 	}
