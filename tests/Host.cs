@@ -42,10 +42,17 @@ public static class World
         return body;
     }
 
-    public static CharacterBody SpawnEnemy(Vector3 position)
+    // A copy of a game object from the content, live in the scene.
+    public static GameObject Spawn(string key) => UnityEngine.Object.Instantiate(UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(key).WaitForCompletion());
+
+    public static CharacterBody SpawnEnemy(Vector3 position) =>
+        Spawn("RoR2/Base/Lemurian/LemurianMaster.prefab").GetComponent<CharacterMaster>().SpawnBody(position, Quaternion.identity);
+
+    public static RoR2.UI.HUD HudOn(CharacterBody body)
     {
-        var master = UnityEngine.Object.Instantiate(UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Lemurian/LemurianMaster.prefab").WaitForCompletion()).GetComponent<CharacterMaster>();
-        return master.SpawnBody(position, Quaternion.identity);
+        var hud = Spawn("RoR2/Base/UI/HUDSimple.prefab").GetComponent<RoR2.UI.HUD>();
+        hud.targetBodyObject = body.gameObject;
+        return hud;
     }
 
     public static LocalUser SignIn()

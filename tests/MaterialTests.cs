@@ -3,7 +3,6 @@ using RoR2;
 using RoR2.UI;
 using TMPro;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
@@ -18,17 +17,8 @@ public class MaterialTests
         World.Reset();
     }
 
-    static GameObject Spawn(string key) => UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(key).WaitForCompletion());
-
     static void Kill(CharacterBody victim, GameObject attacker) =>
         victim.healthComponent.TakeDamage(new DamageInfo { damage = 10000, attacker = attacker });
-
-    static HUD HudOn(CharacterBody body)
-    {
-        HUD hud = Spawn("RoR2/Base/UI/HUDSimple.prefab").GetComponent<HUD>();
-        hud.targetBodyObject = body.gameObject;
-        return hud;
-    }
 
     static SkillIcon[] StructureIcons(HUD hud) =>
         hud.mainUIPanel.transform.Find("StructureUIContainer").GetComponentsInChildren<SkillIcon>();
@@ -61,16 +51,16 @@ public class MaterialTests
     public void ChestsAndBarrelsGiveEveryBuilderMaterial()
     {
         CharacterBody first = World.SpawnBuilder(), second = World.SpawnBuilder();
-        Spawn("RoR2/Base/Chest1/Chest1.prefab").GetComponent<ChestBehavior>().ItemDrop();
+        World.Spawn("RoR2/Base/Chest1/Chest1.prefab").GetComponent<ChestBehavior>().ItemDrop();
         Assert.Equal(25, first.Builder().currentMaterialValue);
         Assert.Equal(25, second.Builder().currentMaterialValue);
 
-        GameObject unpriced = Spawn("RoR2/Base/Chest1/Chest1.prefab");
+        GameObject unpriced = World.Spawn("RoR2/Base/Chest1/Chest1.prefab");
         UnityEngine.Object.Destroy(unpriced.GetComponent<PurchaseInteraction>());
         unpriced.GetComponent<ChestBehavior>().ItemDrop();
         Assert.Equal(40, first.Builder().currentMaterialValue);
 
-        first.GetComponent<Interactor>().AttemptInteraction(Spawn("RoR2/Base/Barrel1/Barrel1.prefab"));
+        first.GetComponent<Interactor>().AttemptInteraction(World.Spawn("RoR2/Base/Barrel1/Barrel1.prefab"));
         Assert.Equal(55, first.Builder().currentMaterialValue);
         Assert.Equal(55, second.Builder().currentMaterialValue);
     }
@@ -79,7 +69,7 @@ public class MaterialTests
     public void HudShowsTheMaterialBarAndTheStructureCostsOfTheBuilderItWatches()
     {
         CharacterBody builder = World.SpawnBuilder(), other = World.SpawnBuilder();
-        HUD hud = HudOn(builder);
+        HUD hud = World.HudOn(builder);
         builder.Builder().AddMaterial(250);
         Host.Step(2);
 
@@ -100,7 +90,7 @@ public class MaterialTests
     public void TheServerClampsTheAmountOnAHudFrame()
     {
         BuilderBehaviour builder = World.SpawnBuilder().Builder();
-        HudOn(builder.GetComponent<CharacterBody>());
+        World.HudOn(builder.GetComponent<CharacterBody>());
         builder.AddMaterial(1200);
         Assert.Equal(1200, builder.currentMaterialValue);
         Host.Step();
@@ -155,7 +145,7 @@ public class MaterialTests
             File.WriteAllText(path, defaults.Replace("Enable = false", "Enable = true").Replace("Keybind = G", "Keybind = H"));
             loaded.Plugin.Config.Reload();
             CharacterBody body = World.SpawnBuilder();
-            HUD hud = HudOn(body);
+            HUD hud = World.HudOn(body);
             Host.Step(2);
             Assert.Equal(new[] { "0", "0", "0", "0" }, StructureIcons(hud).Select(i => i.stockText.text));
             Assert.All(StructureIcons(hud), i => Assert.Equal(Color.white, i.iconImage.color));

@@ -2,7 +2,6 @@ using Builder;
 using RoR2;
 using RoR2.UI;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 using Structure = Builder.BuilderBehaviour.Structure;
 
@@ -43,8 +42,7 @@ public class StructureTests
     public void ScrollWheelChoosesTheStructureWithinItsEndsAndMarksItsIcon()
     {
         CharacterBody body = World.SpawnBuilder();
-        HUD hud = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/UI/HUDSimple.prefab").WaitForCompletion()).GetComponent<HUD>();
-        hud.targetBodyObject = body.gameObject;
+        HUD hud = World.HudOn(body);
         Host.Step();
         SkillIcon[] icons = hud.mainUIPanel.transform.Find("StructureUIContainer").GetComponentsInChildren<SkillIcon>();
 
@@ -126,7 +124,7 @@ public class StructureTests
     {
         CharacterBody body = World.SpawnBuilder();
         GameObject tower = Build(body, Structure.radarTower);
-        int Scanners() => SceneManagerRoots().Count(g => g.name.Contains("ChestScanner"));
+        int Scanners() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().Count(g => g.name.Contains("ChestScanner"));
         Host.Seconds(14.5f);
         Assert.Equal(0, Scanners());
         Host.Seconds(1f);
@@ -141,8 +139,6 @@ public class StructureTests
         Assert.Equal(Vector3.zero, player.characterMotor.velocity);
         Assert.Equal(pad.position, enemy.transform.position);
     }
-
-    static GameObject[] SceneManagerRoots() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
 
     [Fact]
     public void BunkerKeepsTeamPlayersImmuneInsideAndTheDoorOpensForEveryone()
