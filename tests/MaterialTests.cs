@@ -95,9 +95,12 @@ public class MaterialTests
         Assert.Equal(1200, builder.currentMaterialValue);
         Host.Step();
         Assert.Equal(1000, builder.currentMaterialValue);
+        Assert.True(builder.maxMaterial);
         builder.RemoveMaterial(1500);
         Host.Step();
         Assert.Equal(0, builder.currentMaterialValue);
+        builder.AddMaterial(1);
+        Assert.False(builder.maxMaterial);
         try
         {
             NetworkServer.active = false;

@@ -37,10 +37,10 @@ namespace Builder
         {
             get
             {
-                // True once materialValue is about 1 or more, not when it reaches
-                // maxMaterialValue. The value is scaled by 100 and rounded first, so 0.994 gives
-                // 99 (false) and 0.995 gives 100 (true).
-                if (Mathf.RoundToInt(materialValue * 100) >= 100) { return true; }
+                // True once materialValue reaches maxMaterialValue. The fraction of the maximum
+                // is scaled to a percentage and rounded first, so 994 gives 99 (false) and 995
+                // gives 100 (true).
+                if (Mathf.RoundToInt(materialValue / maxMaterialValue * 100) >= 100) { return true; }
                 return false;
             }
         }
