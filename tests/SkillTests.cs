@@ -99,10 +99,18 @@ public class SkillTests
         CharacterBody light = World.SpawnEnemy(new Vector3(1.5f, 0, 0)), heavy = World.SpawnEnemy(new Vector3(-1.5f, 0, 0));
         heavy.characterMotor.mass = 300;
         CharacterBody friend = World.SpawnBuilder(new Vector3(0, 0, -1.5f)), far = World.SpawnEnemy(new Vector3(0, 0, -3f));
+        CharacterBody still = World.SpawnEnemy(new Vector3(0, 0, 1.5f));
+        UnityEngine.Object.Destroy(still.characterMotor);
         body.inputBank.moveVector = new Vector3(0, 0, 1);
+        var heavyForces = new List<Vector3>();
+        On.RoR2.HealthComponent.hook_TakeDamage record = (orig, self, info) => { if (self == heavy.healthComponent) heavyForces.Add(info.force); orig(self, info); };
+        On.RoR2.HealthComponent.TakeDamage += record;
 
         Assert.True(dash.ExecuteIfReady());
         Host.Step();
+        On.RoR2.HealthComponent.TakeDamage -= record;
+        Assert.True(still.HasBuff(Prefabs.temp));
+        Assert.Equal(new Vector3(-2500, 0, 0), Assert.Single(heavyForces));
         Assert.Equal(LayerIndex.fakeActor.intVal, body.gameObject.layer);
         Assert.Equal(new Vector3(25, 0, 0), light.characterMotor.velocity);
         Assert.Equal(new Vector3(-25 / 3f, 0, 0), heavy.characterMotor.velocity);

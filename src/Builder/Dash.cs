@@ -77,14 +77,15 @@ namespace Builder
 								hurtbox.healthComponent.body.AddTimedBuff(Prefabs.temp, 0.2f);
 								Vector3 tempPos = hurtbox.healthComponent.body.mainHurtBox.transform.position;
 								float mass = 0f;
-								// Mass comes from CharacterMotor, otherwise from RigidbodyMotor.
+								// Mass comes from CharacterMotor, otherwise from RigidbodyMotor; with neither
+								// it stays 0, so no force is applied.
 								CharacterMotor motor = hurtbox.healthComponent.body.GetComponent<CharacterMotor>();
 								RigidbodyMotor motor2 = hurtbox.healthComponent.body.GetComponent<RigidbodyMotor>();
 								if (motor)
 								{
 									mass = motor.mass;
 								}
-								else
+								else if (motor2)
 								{
 									mass = motor2.mass;
 								}
@@ -110,7 +111,7 @@ namespace Builder
 								//THIS IS JUST A KNOCBACK EFFECT DONT TAKE IT AGAIN
 								DamageInfo damageInfo2 = new DamageInfo();
 								damageInfo2.attacker = base.gameObject;
-								damageInfo2.force = vector;
+								damageInfo2.force = damageInfo.force;
 								damageInfo2.position = hurtbox.healthComponent.transform.position;
 								damageInfo2.damage = 0f;
 								hurtbox.healthComponent.TakeDamage(damageInfo2);
