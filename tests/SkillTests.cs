@@ -231,12 +231,22 @@ public class SkillTests
         Assert.Same(Prefabs.shotgunMesh, shotgun.GetComponent<MeshFilter>().mesh);
         Assert.Equal(Prefabs.shotgunMat.name + "(Clone)", shotgun.material.name);
 
-        MeshRenderer display = Weapon(UnityEngine.Object.Instantiate(World.Survivor.displayPrefab));
-        UserProfile profile = LocalUserManager.GetFirstLocalUser().userProfile;
+        GameObject shown = UnityEngine.Object.Instantiate(World.Survivor.displayPrefab);
+        MeshRenderer display = Weapon(shown);
+        LocalUser user = LocalUserManager.GetFirstLocalUser();
+        UserProfile profile = user.userProfile;
         profile.SetSkillVariant(builderIndex, 0, 1);
         Assert.Same(Prefabs.mp40Mat, display.material);
         Assert.Same(Prefabs.mp40Mesh, display.GetComponent<MeshFilter>().mesh);
         profile.SetSkillVariant(builderIndex, 0, 0);
+        Assert.Same(Prefabs.shotgunMat, display.material);
+
+        // The network user leaves before the display goes; the display must stop following.
+        NetworkUser networkUser = user.currentNetworkUser;
+        user.currentNetworkUser = null;
+        UnityEngine.Object.Destroy(shown);
+        user.currentNetworkUser = networkUser;
+        profile.SetSkillVariant(builderIndex, 0, 1);
         Assert.Same(Prefabs.shotgunMat, display.material);
     }
 }

@@ -33,6 +33,8 @@ namespace Builder
             Animator animator = GetComponent<Animator>();
             animator.SetBool("isGrounded", true);
             animator.Play("Idle");
+            // Shows the loadout already chosen, not only later changes.
+            UserProfile_onLoadoutChanged();
         }
 
         private void UserProfile_onLoadoutChanged()
@@ -60,10 +62,10 @@ namespace Builder
 
         private void OnDisable()
         {
-            // Unsubscribes under the same checks, so the profile does not keep calling a disabled
-            // display.
+            // Unsubscribes even when the network user has gone since OnEnable, so the profile does
+            // not keep calling a disabled display.
             LocalUser firstLocalUser = LocalUserManager.GetFirstLocalUser();
-            if (firstLocalUser != null && firstLocalUser.userProfile != null && firstLocalUser.currentNetworkUser)
+            if (firstLocalUser != null && firstLocalUser.userProfile != null)
             {
                 firstLocalUser.userProfile.onLoadoutChanged -= UserProfile_onLoadoutChanged;
             }
