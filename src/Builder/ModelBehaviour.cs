@@ -10,6 +10,7 @@ namespace Builder
         
         private MeshRenderer renderer;
         private MeshFilter meshFilter;
+        private Material materialCopy;
         
         private void OnEnable()
         {
@@ -34,8 +35,9 @@ namespace Builder
                         if (Prefabs.shotgunMat)
                         {
                             // Instantiate gives this renderer its own material copy instead of
-                            // sharing the prefab material.
-                            renderer.material = Instantiate(Prefabs.shotgunMat);
+                            // sharing the prefab material. The copy of an earlier enable goes.
+                            if (materialCopy) Destroy(materialCopy);
+                            renderer.material = materialCopy = Instantiate(Prefabs.shotgunMat);
                         }
                         if (Prefabs.shotgunMesh)
                         {
@@ -46,7 +48,8 @@ namespace Builder
                     {
                         if (Prefabs.mp40Mat)
                         {
-                            renderer.material = Instantiate(Prefabs.mp40Mat);
+                            if (materialCopy) Destroy(materialCopy);
+                            renderer.material = materialCopy = Instantiate(Prefabs.mp40Mat);
                         }
                         if (Prefabs.mp40Mesh)
                         {
