@@ -41,8 +41,12 @@ namespace RunCompiler
       StringBuilder PPath   = new StringBuilder(Environment.GetEnvironmentVariable("PATH"));
       StringBuilder PLib    = new StringBuilder(Environment.GetEnvironmentVariable("LIB"));
 
-      // Entries end with a semicolon, so they join the next LIB entry; PATH entries below lead
-      // with one instead.
+      // A LIB that lacks a closing semicolon gets one, so the first added entry stays apart.
+      // Entries end with a semicolon; PATH entries below lead with one instead.
+      if(PLib.Length > 0 && PLib[PLib.Length - 1] != ';')
+      {
+        PLib.Append(";");
+      }
       PLib.Append("C:\\Program Files (x86)\\Microsoft Visual Studio 12.0\\Common7\\IDE;");
       PLib.Append("C:\\Program Files (x86)\\Microsoft SDKs\\windows\\v7.1A\\LIB;");
 
