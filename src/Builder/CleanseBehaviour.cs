@@ -19,10 +19,10 @@ namespace Builder
         private void FixedUpdate()
         {
             stopwatch += Time.fixedDeltaTime;
-            // Runs only on the server; the stopwatch is never reset here, so once past 0.5 s every
-            // later fixed tick cleanses.
+            // Runs only on the server, every 0.5 s.
             if (stopwatch >= 0.5f && NetworkServer.active)
             {
+                stopwatch = 0;
                 // Compares squared distances to skip a square root; radius 10 gives 100.
                 var squaredRadius = radius * radius;
                 foreach (TeamComponent teamMate in TeamComponent.GetTeamMembers(teamFilter.teamIndex))
