@@ -639,7 +639,7 @@ namespace Builder
             gameObject.transform.localScale = Vector3.one;
             gameObject.transform.SetParent(structureSkillBarRoot.transform);
             LayoutElement layoutElement = gameObject.AddComponent<LayoutElement>();
-            gameObject.AddComponent<idkeither>();
+            gameObject.AddComponent<ResetLocalTransform>();
 
             GameObject iconGO = UnityEngine.Object.Instantiate(source, gameObject.transform);
             iconGO.name = name.Replace("Container", "Skill");

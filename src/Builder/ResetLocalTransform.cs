@@ -6,7 +6,7 @@ namespace Builder
     /// Resets the local transform each time it is enabled, so it always sits exactly on its parent
     /// with unit scale.
     /// </summary>
-    internal class idkeither : MonoBehaviour
+    internal class ResetLocalTransform : MonoBehaviour
     {
         private void OnEnable()
         {
