@@ -495,7 +495,7 @@ namespace Builder
                     // row is placed beside it under the same parent.
                     if (self.skillIcons[3])
                     {
-                        GameObject jar = self.skillIcons[3].gameObject;
+                        GameObject specialIcon = self.skillIcons[3].gameObject;
 
                         // The row is built once. It is created again only if it has been
                         // destroyed.
@@ -505,7 +505,7 @@ namespace Builder
                             {
                                 typeof(RectTransform)
                             });
-                            this.structureSkillBarRoot.transform.SetParent(jar.transform.parent);
+                            this.structureSkillBarRoot.transform.SetParent(specialIcon.transform.parent);
                             this.structureSkillBarRoot.transform.localPosition = new Vector3(-140, 130, 0);
                             this.structureSkillBarRoot.transform.localScale = Vector3.one;
                             this.structureSkillBarRoot.transform.localRotation = Quaternion.Euler(1.398054f, 1.024528f, 1.6680231f);
@@ -515,13 +515,13 @@ namespace Builder
                             hLayout.spacing = -120;
                             // Each icon shows its structure's cost as stock text, so the costs
                             // must already be set at this point.
-                            structureSkill1 = CreateNewContainer("Structure1Container", jar, structure1Cost, out structureSkillIcon1);
+                            structureSkill1 = CreateNewContainer("Structure1Container", specialIcon, structure1Cost, out structureSkillIcon1);
                             structureSkillIcon1.iconImage.sprite = Prefabs.structureIcon1;
-                            structureSkill2 = CreateNewContainer("Structure2Container", jar, structure2Cost, out structureSkillIcon2);
+                            structureSkill2 = CreateNewContainer("Structure2Container", specialIcon, structure2Cost, out structureSkillIcon2);
                             structureSkillIcon2.iconImage.sprite = Prefabs.structureIcon2;
-                            structureSkill3 = CreateNewContainer("Structure3Container", jar, structure3Cost, out structureSkillIcon3);
+                            structureSkill3 = CreateNewContainer("Structure3Container", specialIcon, structure3Cost, out structureSkillIcon3);
                             structureSkillIcon3.iconImage.sprite = Prefabs.structureIcon3;
-                            structureSkill4 = CreateNewContainer("Structure4Container", jar, structure4Cost, out structureSkillIcon4);
+                            structureSkill4 = CreateNewContainer("Structure4Container", specialIcon, structure4Cost, out structureSkillIcon4);
                             structureSkillIcon4.iconImage.sprite = Prefabs.structureIcon4;
                             // Applies the current selection to the freshly built icons, because a
                             // selection may have arrived before the UI existed.
@@ -643,17 +643,17 @@ namespace Builder
 
             GameObject iconGO = UnityEngine.Object.Instantiate(source, gameObject.transform);
             iconGO.name = name.Replace("Container", "Skill");
-            SkillIcon jarIcon = iconGO.GetComponent<SkillIcon>();
+            SkillIcon iconCopy = iconGO.GetComponent<SkillIcon>();
             // The copied SkillIcon is disabled so its own update does not overwrite the sprite,
             // stock text and ready panel set here.
-            jarIcon.enabled = false;
-            UnityEngine.Object.Destroy(jarIcon.cooldownText.gameObject);
-            UnityEngine.Object.Destroy(jarIcon.cooldownRemapPanel.gameObject);
-            UnityEngine.Object.Destroy(jarIcon.transform.Find("SkillBackgroundPanel").gameObject);
-            jarIcon.stockText.text = cost.ToString();
+            iconCopy.enabled = false;
+            UnityEngine.Object.Destroy(iconCopy.cooldownText.gameObject);
+            UnityEngine.Object.Destroy(iconCopy.cooldownRemapPanel.gameObject);
+            UnityEngine.Object.Destroy(iconCopy.transform.Find("SkillBackgroundPanel").gameObject);
+            iconCopy.stockText.text = cost.ToString();
             // Starts unselected. UpdateStructureUI turns on the panel for the selected structure.
-            jarIcon.isReadyPanelObject.SetActive(false);
-            skillIcon = jarIcon;
+            iconCopy.isReadyPanelObject.SetActive(false);
+            skillIcon = iconCopy;
             return gameObject;
         }
 
@@ -887,24 +887,24 @@ namespace Builder
                 writer.Write(materialValue);
                 return true;
             }
-            bool flag = false;
+            bool wroteValue = false;
             // A delta writes the dirty mask once, followed by the value if bit 1 is set. When
             // nothing is dirty, only the mask is written and false is returned.
             if ((base.syncVarDirtyBits & 1U) != 0U)
             {
-                if (!flag)
+                if (!wroteValue)
                 {
                     writer.WritePackedUInt32(base.syncVarDirtyBits);
-                    flag = true;
+                    wroteValue = true;
                 }
                 writer.Write(materialValue);
             }
 
-            if (!flag)
+            if (!wroteValue)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
             }
-            return flag;
+            return wroteValue;
         }
 
         // Read
@@ -917,8 +917,8 @@ namespace Builder
             }
             // Reads in the same order OnSerialize writes: first the mask, then the float only when
             // bit 1 is set.
-            int num = (int)reader.ReadPackedUInt32();
-            if ((num & 1) != 0)
+            uint dirtyBits = reader.ReadPackedUInt32();
+            if ((dirtyBits & 1U) != 0U)
             {
                 materialValue = reader.ReadSingle();
             }
