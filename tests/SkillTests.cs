@@ -109,7 +109,7 @@ public class SkillTests
         Assert.True(dash.ExecuteIfReady());
         Host.Step();
         On.RoR2.HealthComponent.TakeDamage -= record;
-        Assert.True(still.HasBuff(Prefabs.temp));
+        Assert.True(still.HasBuff(Prefabs.knockbackLockout));
         Assert.Equal(new Vector3(-2500, 0, 0), Assert.Single(heavyForces));
         Assert.Equal(LayerIndex.fakeActor.intVal, body.gameObject.layer);
         Assert.Equal(new Vector3(25, 0, 0), light.characterMotor.velocity);

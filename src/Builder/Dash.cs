@@ -46,8 +46,8 @@ namespace Builder
 			{
 				// The curve runs 0 to 1 over the duration. Mid-dash it gives 0.5 × 12 = 6, so at
 				// move speed 7 and a 0.02 step that is 0.84 units per tick.
-				float num = this.curve.Evaluate(base.fixedAge / this.duration) * 12f;
-				base.characterMotor.rootMotion += this.direction * (this.moveSpeedStat * num * Time.fixedDeltaTime);
+				float speedCoefficient = this.curve.Evaluate(base.fixedAge / this.duration) * 12f;
+				base.characterMotor.rootMotion += this.direction * (this.moveSpeedStat * speedCoefficient * Time.fixedDeltaTime);
 			}
 
 			if (base.fixedAge >= duration && base.isAuthority)
@@ -60,43 +60,43 @@ namespace Builder
 		private void ApplyKnockback()
 		{
 			//inner hit box range
-			Collider[] array = Physics.OverlapSphere(base.transform.position, base.characterBody.radius + 2f, LayerIndex.entityPrecise.mask);
-			for (int i = 0; i < array.Length; i++)
+			Collider[] colliders = Physics.OverlapSphere(base.transform.position, base.characterBody.radius + 2f, LayerIndex.entityPrecise.mask);
+			for (int i = 0; i < colliders.Length; i++)
 			{
-				HurtBox hurtbox = array[i].GetComponent<HurtBox>();
+				HurtBox hurtbox = colliders[i].GetComponent<HurtBox>();
 				if (hurtbox && hurtbox.healthComponent != base.healthComponent && hurtbox.healthComponent.alive)
 				{
 					if (hurtbox.healthComponent.body && hurtbox.healthComponent.body.teamComponent && hurtbox.healthComponent.body.teamComponent.teamIndex != TeamIndex.Player)
 					{
 						if (NetworkServer.active)
 						{
-							// The 0.2 second temp buff limits each target to one knockback per
+							// The 0.2 second lockout buff limits each target to one knockback per
 							// window.
-							if (!hurtbox.healthComponent.body.HasBuff(Prefabs.temp))
+							if (!hurtbox.healthComponent.body.HasBuff(Prefabs.knockbackLockout))
 							{
-								hurtbox.healthComponent.body.AddTimedBuff(Prefabs.temp, 0.2f);
-								Vector3 tempPos = hurtbox.healthComponent.body.mainHurtBox.transform.position;
+								hurtbox.healthComponent.body.AddTimedBuff(Prefabs.knockbackLockout, 0.2f);
+								Vector3 effectPosition = hurtbox.healthComponent.body.mainHurtBox.transform.position;
 								float mass = 0f;
 								// Mass comes from CharacterMotor, otherwise from RigidbodyMotor; with neither
 								// it stays 0, so no force is applied.
 								CharacterMotor motor = hurtbox.healthComponent.body.GetComponent<CharacterMotor>();
-								RigidbodyMotor motor2 = hurtbox.healthComponent.body.GetComponent<RigidbodyMotor>();
+								RigidbodyMotor rigidbodyMotor = hurtbox.healthComponent.body.GetComponent<RigidbodyMotor>();
 								if (motor)
 								{
 									mass = motor.mass;
 								}
-								else if (motor2)
+								else if (rigidbodyMotor)
 								{
-									mass = motor2.mass;
+									mass = rigidbodyMotor.mass;
 								}
 								// Force scales with mass. For example, mass 100 gives 2500 and
 								// mass 300 gives 7500, which is cut to 2500 below.
-								Vector3 vector = (hurtbox.healthComponent.transform.position - base.transform.position).normalized * 25f * mass;
+								Vector3 force = (hurtbox.healthComponent.transform.position - base.transform.position).normalized * 25f * mass;
 								DamageInfo damageInfo = new DamageInfo();
 								damageInfo.attacker = base.gameObject;
-								damageInfo.force = vector;
+								damageInfo.force = force;
 								damageInfo.position = hurtbox.healthComponent.transform.position;
-								EffectManager.SimpleEffect(Addressables.LoadAssetAsync<GameObject>("RoR2/Junk/Mage/FrozenImpactEffect.prefab").WaitForCompletion(), tempPos, Quaternion.identity, true);
+								EffectManager.SimpleEffect(Addressables.LoadAssetAsync<GameObject>("RoR2/Junk/Mage/FrozenImpactEffect.prefab").WaitForCompletion(), effectPosition, Quaternion.identity, true);
 								if (mass <= 200f)
 								{
 									hurtbox.healthComponent.TakeDamageForce(damageInfo, false, false);
@@ -104,17 +104,17 @@ namespace Builder
 								else
 								{
 
-									damageInfo.force = vector / 3f;
+									damageInfo.force = force / 3f;
 									hurtbox.healthComponent.TakeDamageForce(damageInfo, false, false);
 								}
 
 								//THIS IS JUST A KNOCBACK EFFECT DONT TAKE IT AGAIN
-								DamageInfo damageInfo2 = new DamageInfo();
-								damageInfo2.attacker = base.gameObject;
-								damageInfo2.force = damageInfo.force;
-								damageInfo2.position = hurtbox.healthComponent.transform.position;
-								damageInfo2.damage = 0f;
-								hurtbox.healthComponent.TakeDamage(damageInfo2);
+								DamageInfo knockbackInfo = new DamageInfo();
+								knockbackInfo.attacker = base.gameObject;
+								knockbackInfo.force = damageInfo.force;
+								knockbackInfo.position = hurtbox.healthComponent.transform.position;
+								knockbackInfo.damage = 0f;
+								hurtbox.healthComponent.TakeDamage(knockbackInfo);
 
 							}
 						}

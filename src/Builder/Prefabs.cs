@@ -29,7 +29,7 @@ namespace Builder
 		internal static Sprite structureIcon2;
 		internal static Sprite structureIcon3;
 		internal static Sprite structureIcon4;
-		internal static BuffDef temp;
+		internal static BuffDef knockbackLockout;
 		internal static BuffDef fogImmunity;
 
 
@@ -58,7 +58,7 @@ namespace Builder
 
         /// <summary>
         /// Must run before any state that reads these fields. DeployShield copies shieldProjectile
-        /// when the state object is constructed, and Dash relies on temp.
+        /// when the state object is constructed, and Dash relies on knockbackLockout.
         /// </summary>
         internal static void CreatePrefabs()
 		{
@@ -193,8 +193,8 @@ namespace Builder
 
 
 			// Instantiated so the tint change does not alter the shared game material.
-			var Matt = UnityEngine.Object.Instantiate<Material>(Addressables.LoadAssetAsync<Material>("RoR2/Base/Engi/matDefenseMatrixCenter.mat").WaitForCompletion());
-			Matt.SetColor("_TintColor", new Color(0, 1, 1, 0.7f));
+			var shieldMat = UnityEngine.Object.Instantiate<Material>(Addressables.LoadAssetAsync<Material>("RoR2/Base/Engi/matDefenseMatrixCenter.mat").WaitForCompletion());
+			shieldMat.SetColor("_TintColor", new Color(0, 1, 1, 0.7f));
 
 			shieldProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Engi/EngiBubbleShield.prefab").WaitForCompletion(), "BuilderShield", true);
 			shieldProjectile.AddComponent<CleanseBehaviour>();
@@ -202,7 +202,7 @@ namespace Builder
 
 			// Relies on renderer order in the bubble shield prefab and throws if there are fewer
 			// than two.
-			meshRenderers[0].material = Matt; ;
+			meshRenderers[0].material = shieldMat;
 			meshRenderers[1].material = Addressables.LoadAssetAsync<Material>("RoR2/Base/Captain/matCaptainSupplyDropAreaIndicatorOuter.mat").WaitForCompletion();
 
 			ContentAddition.AddProjectile(shieldProjectile);
@@ -217,8 +217,8 @@ namespace Builder
 			var characterModel = myTurretBody.GetComponentInChildren<CharacterModel>();
 			// Taken by ref because RendererInfo is a struct; a copy would leave the array element
 			// unchanged.
-			ref CharacterModel.RendererInfo reference = ref characterModel.baseRendererInfos[0];
-			reference.defaultMaterial = Addressables.LoadAssetAsync<Material>("RoR2/Base/Engi/matEngiAlt.mat").WaitForCompletion(); 
+			ref CharacterModel.RendererInfo rendererInfo = ref characterModel.baseRendererInfos[0];
+			rendererInfo.defaultMaterial = Addressables.LoadAssetAsync<Material>("RoR2/Base/Engi/matEngiAlt.mat").WaitForCompletion(); 
 
 			ContentAddition.AddBody(myTurretBody);
 
@@ -236,25 +236,25 @@ namespace Builder
 			// Local-only visual, never registered as a network prefab.
 			myTurretBlueprint = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Engi/EngiTurretBlueprints.prefab").WaitForCompletion(), "BuilderTurretBlueprint", false);
 
-			var skillSkin = myTurretBlueprint.GetComponentInChildren<SkinnedMeshRenderer>();
-			skillSkin.sharedMesh = Assets.MainAssetBundle.LoadAsset<Mesh>("turretMesh");
+			var blueprintRenderer = myTurretBlueprint.GetComponentInChildren<SkinnedMeshRenderer>();
+			blueprintRenderer.sharedMesh = Assets.MainAssetBundle.LoadAsset<Mesh>("turretMesh");
 
 			var animator = myTurretBlueprint.GetComponentInChildren<Animator>();
 			// Turns the model half a turn about its vertical axis.
 			animator.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 			#endregion
 			#region Build Temp Buff Charge
-			// Both buffs are hidden from the UI. temp acts as a 0.2 second per-target lockout in
+			// Both buffs are hidden from the UI. knockbackLockout acts as a 0.2 second per-target lockout in
 			// Dash.
 			fogImmunity = ScriptableObject.CreateInstance<BuffDef>();
 			fogImmunity.name = "fogImmunity";
 			fogImmunity.isHidden = true;
 			ContentAddition.AddBuffDef(fogImmunity);
 
-			temp = ScriptableObject.CreateInstance<BuffDef>();
-			temp.name = "temp";
-			temp.isHidden = true;
-			ContentAddition.AddBuffDef(temp);
+			knockbackLockout = ScriptableObject.CreateInstance<BuffDef>();
+			knockbackLockout.name = "temp";
+			knockbackLockout.isHidden = true;
+			ContentAddition.AddBuffDef(knockbackLockout);
 			#endregion
 
 			grenadeIcon1 = Assets.MainAssetBundle.LoadAsset<Sprite>("grenade");
