@@ -29,7 +29,6 @@ namespace Builder
             // The same formatted text serves as both the how-to-unlock and unlocked strings,
             // resolved at call time so the current language applies.
             Func<string> getHowToUnlockProxy = () => Language.GetStringFormatted("UNLOCKED_FORMAT", Language.GetString(langName), Language.GetString(langDesc));
-            var type = typeof(T);
 
             // This id must match the unlockable name in the RegisterAchievement attribute on
             // DashUnlockable, or the achievement has no unlockable to grant.

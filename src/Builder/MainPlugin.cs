@@ -290,8 +290,6 @@ namespace Builder
         /// </summary>
         private static void SkillSetup()
         {
-            SkillLocator component = characterPrefab.GetComponent<SkillLocator>();
-
             GenericSkill[] skills = characterPrefab.GetComponentsInChildren<GenericSkill>();
             foreach (GenericSkill skill in skills)
             {
@@ -373,31 +371,31 @@ namespace Builder
             // The G shown in the text is fixed, but the real key comes from the secondarySwitchKey
             // setting, so the text is wrong if a player rebinds it.
             LanguageAPI.Add("BUILDER_M2_DESCRIPTION", "Throw a grenade of varying type for <style=cIsDamage>400% damage</style>. Choose between three types of grenades by pressing G.");
-            SkillDef primarySkillDef = ScriptableObject.CreateInstance<SkillDef>();
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(Secondary));
+            SkillDef secondarySkillDef = ScriptableObject.CreateInstance<SkillDef>();
+            secondarySkillDef.activationState = new SerializableEntityStateType(typeof(Secondary));
             // The grenade runs on the "Placement" machine, not on "Weapon", so the gun can keep
             // firing while a grenade is thrown.
-            primarySkillDef.activationStateMachineName = "Placement";
-            primarySkillDef.baseMaxStock = 1;
-            primarySkillDef.baseRechargeInterval = 5;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
-            primarySkillDef.fullRestockOnAssign = false;
-            primarySkillDef.interruptPriority = InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = true;
-            primarySkillDef.mustKeyPress = true;
-            primarySkillDef.cancelSprintingOnActivation = false;
-            primarySkillDef.rechargeStock = 1;
-            primarySkillDef.requiredStock = 1;
-            primarySkillDef.stockToConsume = 1;
+            secondarySkillDef.activationStateMachineName = "Placement";
+            secondarySkillDef.baseMaxStock = 1;
+            secondarySkillDef.baseRechargeInterval = 5;
+            secondarySkillDef.beginSkillCooldownOnSkillEnd = true;
+            secondarySkillDef.canceledFromSprinting = false;
+            secondarySkillDef.fullRestockOnAssign = false;
+            secondarySkillDef.interruptPriority = InterruptPriority.Any;
+            secondarySkillDef.isCombatSkill = true;
+            secondarySkillDef.mustKeyPress = true;
+            secondarySkillDef.cancelSprintingOnActivation = false;
+            secondarySkillDef.rechargeStock = 1;
+            secondarySkillDef.requiredStock = 1;
+            secondarySkillDef.stockToConsume = 1;
             // The starting icon is the first grenade type; the grenade switch is expected to
             // change it at runtime.
-            primarySkillDef.icon = Prefabs.grenadeIcon1;
-            primarySkillDef.skillDescriptionToken = "BUILDER_M2_DESCRIPTION";
-            primarySkillDef.skillName = "BUILDER_M2";
-            primarySkillDef.skillNameToken = "BUILDER_M2";
+            secondarySkillDef.icon = Prefabs.grenadeIcon1;
+            secondarySkillDef.skillDescriptionToken = "BUILDER_M2_DESCRIPTION";
+            secondarySkillDef.skillName = "BUILDER_M2";
+            secondarySkillDef.skillNameToken = "BUILDER_M2";
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(secondarySkillDef);
 
             skillLocator.secondary = characterPrefab.AddComponent<GenericSkill>();
             SkillFamily newFamily = ScriptableObject.CreateInstance<SkillFamily>();
@@ -406,8 +404,8 @@ namespace Builder
             SkillFamily skillFamily = skillLocator.secondary.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef.skillNameToken, false, null)
+                skillDef = secondarySkillDef,
+                viewableNode = new ViewablesCatalog.Node(secondarySkillDef.skillNameToken, false, null)
             };
 
             ContentAddition.AddSkillFamily(skillFamily);
@@ -415,36 +413,36 @@ namespace Builder
             //dash
             LanguageAPI.Add("BUILDER_M2ALT", "Dash");
             LanguageAPI.Add("BUILDER_M2ALT_DESCRIPTION", "Dash forward, knocking back nearby enemies.");
-            primarySkillDef = ScriptableObject.CreateInstance<SkillDef>();
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(Dash));
+            secondarySkillDef = ScriptableObject.CreateInstance<SkillDef>();
+            secondarySkillDef.activationState = new SerializableEntityStateType(typeof(Dash));
             // The dash runs on the inherited "Stealth" machine, which the cloned Bandit2 body
             // provides; it has to keep that machine.
-            primarySkillDef.activationStateMachineName = "Stealth";
-            primarySkillDef.baseMaxStock = 1;
-            primarySkillDef.baseRechargeInterval = 5;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
-            primarySkillDef.fullRestockOnAssign = false;
-            primarySkillDef.interruptPriority = InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = true;
-            primarySkillDef.mustKeyPress = true;
-            primarySkillDef.cancelSprintingOnActivation = false;
-            primarySkillDef.rechargeStock = 1;
-            primarySkillDef.requiredStock = 1;
-            primarySkillDef.stockToConsume = 1;
-            primarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("dash");
-            primarySkillDef.skillDescriptionToken = "BUILDER_M2ALT_DESCRIPTION";
-            primarySkillDef.skillName = "BUILDER_M2ALT";
-            primarySkillDef.skillNameToken = "BUILDER_M2ALT";
+            secondarySkillDef.activationStateMachineName = "Stealth";
+            secondarySkillDef.baseMaxStock = 1;
+            secondarySkillDef.baseRechargeInterval = 5;
+            secondarySkillDef.beginSkillCooldownOnSkillEnd = true;
+            secondarySkillDef.canceledFromSprinting = false;
+            secondarySkillDef.fullRestockOnAssign = false;
+            secondarySkillDef.interruptPriority = InterruptPriority.Any;
+            secondarySkillDef.isCombatSkill = true;
+            secondarySkillDef.mustKeyPress = true;
+            secondarySkillDef.cancelSprintingOnActivation = false;
+            secondarySkillDef.rechargeStock = 1;
+            secondarySkillDef.requiredStock = 1;
+            secondarySkillDef.stockToConsume = 1;
+            secondarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("dash");
+            secondarySkillDef.skillDescriptionToken = "BUILDER_M2ALT_DESCRIPTION";
+            secondarySkillDef.skillName = "BUILDER_M2ALT";
+            secondarySkillDef.skillNameToken = "BUILDER_M2ALT";
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(secondarySkillDef);
 
             Array.Resize(ref skillFamily.variants, skillFamily.variants.Length + 1);
             skillFamily.variants[skillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
+                skillDef = secondarySkillDef,
                 unlockableDef = Achievements.dashUnlock,
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(secondarySkillDef.skillNameToken, false, null)
             };
         }
 
@@ -455,29 +453,29 @@ namespace Builder
             LanguageAPI.Add("BUILDER_UTIL", "Turret");
             // The turret limit of 4 named here must match the deployable limit set up elsewhere.
             LanguageAPI.Add("BUILDER_UTIL_DESCRIPTION", "Place a turret that <style=cIsUtility>inherits all your items</style> at level 25 or more. Fires a cannon for <style=cIsDamage>100% damage</style> damage. Can place up to 4.");
-            SkillDef primarySkillDef = ScriptableObject.CreateInstance<SkillDef>();
+            SkillDef utilitySkillDef = ScriptableObject.CreateInstance<SkillDef>();
             // The turret and the shield both use the "Placement" machine, so they cannot run
             // together or with a grenade throw.
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(BaseBlueprintBuild));
-            primarySkillDef.activationStateMachineName = "Placement";
-            primarySkillDef.baseMaxStock = 1;
-            primarySkillDef.baseRechargeInterval = 5;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
-            primarySkillDef.fullRestockOnAssign = false;
-            primarySkillDef.interruptPriority = InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = false;
-            primarySkillDef.mustKeyPress = true;
-            primarySkillDef.cancelSprintingOnActivation = false;
-            primarySkillDef.rechargeStock = 1;
-            primarySkillDef.requiredStock = 1;
-            primarySkillDef.stockToConsume = 1;
-            primarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("turret");
-            primarySkillDef.skillDescriptionToken = "BUILDER_UTIL_DESCRIPTION";
-            primarySkillDef.skillName = "BUILDER_UTIL";
-            primarySkillDef.skillNameToken = "BUILDER_UTIL";
+            utilitySkillDef.activationState = new SerializableEntityStateType(typeof(BaseBlueprintBuild));
+            utilitySkillDef.activationStateMachineName = "Placement";
+            utilitySkillDef.baseMaxStock = 1;
+            utilitySkillDef.baseRechargeInterval = 5;
+            utilitySkillDef.beginSkillCooldownOnSkillEnd = true;
+            utilitySkillDef.canceledFromSprinting = false;
+            utilitySkillDef.fullRestockOnAssign = false;
+            utilitySkillDef.interruptPriority = InterruptPriority.Any;
+            utilitySkillDef.isCombatSkill = false;
+            utilitySkillDef.mustKeyPress = true;
+            utilitySkillDef.cancelSprintingOnActivation = false;
+            utilitySkillDef.rechargeStock = 1;
+            utilitySkillDef.requiredStock = 1;
+            utilitySkillDef.stockToConsume = 1;
+            utilitySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("turret");
+            utilitySkillDef.skillDescriptionToken = "BUILDER_UTIL_DESCRIPTION";
+            utilitySkillDef.skillName = "BUILDER_UTIL";
+            utilitySkillDef.skillNameToken = "BUILDER_UTIL";
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(utilitySkillDef);
 
             skillLocator.utility = characterPrefab.AddComponent<GenericSkill>();
             SkillFamily newFamily = ScriptableObject.CreateInstance<SkillFamily>();
@@ -486,41 +484,41 @@ namespace Builder
             SkillFamily skillFamily = skillLocator.utility.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef.skillNameToken, false, null)
+                skillDef = utilitySkillDef,
+                viewableNode = new ViewablesCatalog.Node(utilitySkillDef.skillNameToken, false, null)
             };
 
             ContentAddition.AddSkillFamily(skillFamily);
 
             LanguageAPI.Add("BUILDER_UTILALT", "Shield");
             LanguageAPI.Add("BUILDER_UTILALT_DESCRIPTION", "Place a shield that blocks projectiles, protects you from the void fog and removes debuffs.");
-            primarySkillDef = ScriptableObject.CreateInstance<SkillDef>();
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(DeployShield));
-            primarySkillDef.activationStateMachineName = "Placement";
-            primarySkillDef.baseMaxStock = 1;
-            primarySkillDef.baseRechargeInterval = 5;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
-            primarySkillDef.fullRestockOnAssign = false;
-            primarySkillDef.interruptPriority = InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = false;
-            primarySkillDef.mustKeyPress = true;
-            primarySkillDef.cancelSprintingOnActivation = false;
-            primarySkillDef.rechargeStock = 1;
-            primarySkillDef.requiredStock = 1;
-            primarySkillDef.stockToConsume = 1;
-            primarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("shield");
-            primarySkillDef.skillDescriptionToken = "BUILDER_UTILALT_DESCRIPTION";
-            primarySkillDef.skillName = "BUILDER_UTILALT";
-            primarySkillDef.skillNameToken = "BUILDER_UTILALT";
+            utilitySkillDef = ScriptableObject.CreateInstance<SkillDef>();
+            utilitySkillDef.activationState = new SerializableEntityStateType(typeof(DeployShield));
+            utilitySkillDef.activationStateMachineName = "Placement";
+            utilitySkillDef.baseMaxStock = 1;
+            utilitySkillDef.baseRechargeInterval = 5;
+            utilitySkillDef.beginSkillCooldownOnSkillEnd = true;
+            utilitySkillDef.canceledFromSprinting = false;
+            utilitySkillDef.fullRestockOnAssign = false;
+            utilitySkillDef.interruptPriority = InterruptPriority.Any;
+            utilitySkillDef.isCombatSkill = false;
+            utilitySkillDef.mustKeyPress = true;
+            utilitySkillDef.cancelSprintingOnActivation = false;
+            utilitySkillDef.rechargeStock = 1;
+            utilitySkillDef.requiredStock = 1;
+            utilitySkillDef.stockToConsume = 1;
+            utilitySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("shield");
+            utilitySkillDef.skillDescriptionToken = "BUILDER_UTILALT_DESCRIPTION";
+            utilitySkillDef.skillName = "BUILDER_UTILALT";
+            utilitySkillDef.skillNameToken = "BUILDER_UTILALT";
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(utilitySkillDef);
 
             Array.Resize(ref skillFamily.variants, skillFamily.variants.Length + 1);
             skillFamily.variants[skillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef.skillNameToken, false, null)
+                skillDef = utilitySkillDef,
+                viewableNode = new ViewablesCatalog.Node(utilitySkillDef.skillNameToken, false, null)
             };
         }
 
@@ -533,27 +531,27 @@ namespace Builder
             // The special uses BuilderSkillDef, not a plain SkillDef. With zero stock and zero
             // cooldown, whether it can be used is left to that type and the build states, such as
             // the material cost, which cheatMode removes.
-            BuilderSkillDef primarySkillDef = ScriptableObject.CreateInstance<BuilderSkillDef>();
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(BaseStructureBuild));
-            primarySkillDef.activationStateMachineName = "Placement";
-            primarySkillDef.baseMaxStock = 0;
-            primarySkillDef.baseRechargeInterval = 0;
-            primarySkillDef.beginSkillCooldownOnSkillEnd = true;
-            primarySkillDef.canceledFromSprinting = false;
-            primarySkillDef.fullRestockOnAssign = false;
-            primarySkillDef.interruptPriority = InterruptPriority.Any;
-            primarySkillDef.isCombatSkill = true;
-            primarySkillDef.mustKeyPress = true;
-            primarySkillDef.cancelSprintingOnActivation = false;
-            primarySkillDef.rechargeStock = 0;
-            primarySkillDef.requiredStock = 0;
-            primarySkillDef.stockToConsume = 0;
-            primarySkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("build");
-            primarySkillDef.skillDescriptionToken = "BUILDER_SPEC_DESCRIPTION";
-            primarySkillDef.skillName = "BUILDER_SPEC";
-            primarySkillDef.skillNameToken = "BUILDER_SPEC";
+            BuilderSkillDef specialSkillDef = ScriptableObject.CreateInstance<BuilderSkillDef>();
+            specialSkillDef.activationState = new SerializableEntityStateType(typeof(BaseStructureBuild));
+            specialSkillDef.activationStateMachineName = "Placement";
+            specialSkillDef.baseMaxStock = 0;
+            specialSkillDef.baseRechargeInterval = 0;
+            specialSkillDef.beginSkillCooldownOnSkillEnd = true;
+            specialSkillDef.canceledFromSprinting = false;
+            specialSkillDef.fullRestockOnAssign = false;
+            specialSkillDef.interruptPriority = InterruptPriority.Any;
+            specialSkillDef.isCombatSkill = true;
+            specialSkillDef.mustKeyPress = true;
+            specialSkillDef.cancelSprintingOnActivation = false;
+            specialSkillDef.rechargeStock = 0;
+            specialSkillDef.requiredStock = 0;
+            specialSkillDef.stockToConsume = 0;
+            specialSkillDef.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("build");
+            specialSkillDef.skillDescriptionToken = "BUILDER_SPEC_DESCRIPTION";
+            specialSkillDef.skillName = "BUILDER_SPEC";
+            specialSkillDef.skillNameToken = "BUILDER_SPEC";
 
-            ContentAddition.AddSkillDef(primarySkillDef);
+            ContentAddition.AddSkillDef(specialSkillDef);
 
             skillLocator.special = characterPrefab.AddComponent<GenericSkill>();
             SkillFamily newFamily = ScriptableObject.CreateInstance<SkillFamily>();
@@ -562,8 +560,8 @@ namespace Builder
             SkillFamily skillFamily = skillLocator.special.skillFamily;
             skillFamily.variants[0] = new SkillFamily.Variant
             {
-                skillDef = primarySkillDef,
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef.skillNameToken, false, null)
+                skillDef = specialSkillDef,
+                viewableNode = new ViewablesCatalog.Node(specialSkillDef.skillNameToken, false, null)
             };
 
             ContentAddition.AddSkillFamily(skillFamily);
