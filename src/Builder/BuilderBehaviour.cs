@@ -533,16 +533,16 @@ namespace Builder
                         HealthBar bar = self.mainUIPanel.GetComponentInChildren<HealthBar>();
                         if (bar && bar.gameObject)
                         {                          
-                            Image[] stack = bar.gameObject.GetComponentsInChildren<Image>();
+                            Image[] healthBarImages = bar.gameObject.GetComponentsInChildren<Image>();
                             // Cloning waits until the health bar has built exactly 5 images.
                             // Before that, the index lookups on images[0] and images[3] below
                             // would pick the wrong objects. The loop only repeats the same length
                             // test, so one test would give the same result.
                             if (!barSetupDone)
                             {
-                                for (int j = 0; j < stack.Length; j++)
+                                for (int j = 0; j < healthBarImages.Length; j++)
                                 {
-                                    if (stack.Length == 5) barSetupDone = true;
+                                    if (healthBarImages.Length == 5) barSetupDone = true;
                                 }
                             }
                             if (barSetupDone)
