@@ -244,8 +244,8 @@ namespace Builder
 			animator.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 			#endregion
 			#region Build Temp Buff Charge
-			// Both buffs are hidden from the UI. knockbackLockout acts as a 0.2 second per-target lockout in
-			// Dash.
+			// Both buffs are hidden from the UI. knockbackLockout acts as a 0.2 second per-target
+			// lockout in Dash.
 			fogImmunity = ScriptableObject.CreateInstance<BuffDef>();
 			fogImmunity.name = "fogImmunity";
 			fogImmunity.isHidden = true;
